@@ -1,0 +1,7 @@
+namespace Torvorix.Licensing
+{
+    public interface IMachineInfo
+    {
+        string GetMachineUniqueId();
+    }
+}
