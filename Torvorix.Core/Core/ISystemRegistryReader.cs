@@ -1,0 +1,7 @@
+namespace Torvorix.Core
+{
+    public interface ISystemRegistryReader
+    {
+        string GetRegistryValue(string key, string name);
+    }
+}
