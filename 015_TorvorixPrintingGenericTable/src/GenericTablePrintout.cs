@@ -74,14 +74,11 @@ namespace Torvorix.Printing.GenericTable
                 .Submit()
                 );
 
-            int multiplier = 1;
             // Rows get the height left after the footer label and fixed margins, counted in
             // 20-unit rows.
             int availabeHeight = Convert.ToInt32(printingArea.Bottom - bottomLabel.GetLabelHeight(Graphics) - 50 - 150 - 20);
 
-            // When the height divides exactly by 20 the multiplier stays 1, so each page then
-            // holds a single row.
-            if (availabeHeight % 20 != 0) multiplier = (int)Math.Round((double)availabeHeight / 20);
+            int multiplier = (int)Math.Round((double)availabeHeight / 20);
 
             // Rounding can go down, for example 45 rows at 20 per page gives 2.25, which rounds to
             // 2 pages; the check below adds the third page for the leftover 5 rows.
