@@ -1,0 +1,50 @@
+using System;
+
+namespace Torvorix.Communication.Core.Messages
+{
+    /// <summary>
+    /// A message on the wire, with its own id and its sender.
+    /// </summary>
+    public abstract class MessageBase
+    {
+        public Guid Id { get; set; } = Guid.NewGuid();
+
+        public ClientInfo ClientInfo { get; set; }
+    }
+
+    /// <summary>
+    /// The sender of a message: its partner id, which is also its reply queue, and its user.
+    /// </summary>
+    public class ClientInfo
+    {
+        public string PartnerId { get; set; }
+
+        public string UserName { get; set; }
+    }
+
+    /// <summary>
+    /// A message that the server runs against the database.
+    /// </summary>
+    public abstract class BackendDbOperationMessage : MessageBase
+    {
+    }
+
+    /// <summary>
+    /// A command that belongs to a measurement.
+    /// </summary>
+    public interface IAssociatedCommand
+    {
+    }
+
+    /// <summary>
+    /// The answer to the message RequestId: its result, or the error that stopped it.
+    /// </summary>
+    public class ResponseMessage : MessageBase
+    {
+        public Guid RequestId { get; set; }
+
+        public object Result { get; set; }
+
+        public string Error { get; set; }
+    }
+}
