@@ -8,3 +8,14 @@ namespace Torvorix.Communication.Core.Communication
         string QueueName { get; }
     }
 }
+
+namespace Torvorix.Communication.Core.Communication
+{
+    public static class QueueNames
+    {
+        /// <summary>
+        /// The queue the server listens on.
+        /// </summary>
+        public const string Server = "Torvorix.Server";
+    }
+}

@@ -13,13 +13,14 @@ namespace Torvorix.Communication.Core.Messages
     }
 
     /// <summary>
-    /// The sender of a message: its partner id, which is also its reply queue, and its user.
+    /// The sender of a message: its partner id, which is also its reply queue, and the name of
+    /// its user.
     /// </summary>
     public class ClientInfo
     {
         public string PartnerId { get; set; }
 
-        public string UserName { get; set; }
+        public string Name { get; set; }
     }
 
     /// <summary>

@@ -47,13 +47,13 @@ namespace Torvorix.Tests.Communication
             wire.DisposeReceiver(receiver);
             wire.SendMessage("server", "after dispose");
             Assert.Null(Next(received, 0.5));
-            Assert.Equal(0, receivedBySecond.Count);
+            Assert.Empty(receivedBySecond);
         }
 
         [Fact]
         public void MessageKeepsItsTypeAndSenderOnTheWire()
         {
-            var message = new MessageBuilder(new ClientInfo { PartnerId = "frontend-1", UserName = "operator" })
+            var message = new MessageBuilder(new ClientInfo { PartnerId = "frontend-1", Name = "operator" })
                 .Build(new ResponseMessage { RequestId = Guid.NewGuid(), Result = 42L });
 
             var copy = Assert.IsType<ResponseMessage>(MessageSerializer.Deserialize(MessageSerializer.Serialize(message)));
@@ -62,7 +62,7 @@ namespace Torvorix.Tests.Communication
             Assert.Equal(message.RequestId, copy.RequestId);
             Assert.Equal(42L, copy.Result);
             Assert.Equal("frontend-1", copy.ClientInfo.PartnerId);
-            Assert.Equal("operator", copy.ClientInfo.UserName);
+            Assert.Equal("operator", copy.ClientInfo.Name);
         }
     }
 }

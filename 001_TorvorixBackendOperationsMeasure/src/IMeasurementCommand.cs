@@ -1,0 +1,9 @@
+namespace Torvorix.Backend.Operations.Measurements.Commands.Interfaces
+{
+    /// <summary>
+    /// A command that creates or changes a measurement.
+    /// </summary>
+    public interface IMeasurementCommand
+    {
+    }
+}

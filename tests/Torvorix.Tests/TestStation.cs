@@ -1,0 +1,104 @@
+using System;
+using System.Collections.Concurrent;
+using System.IO;
+using Torvorix.Backend;
+using Torvorix.Backend.Configuration;
+using Torvorix.Backend.Core;
+using Torvorix.Communication.Core.Communication;
+using Torvorix.Communication.Core.Messages;
+using Torvorix.Communication.Core.Messaging;
+using Torvorix.Communication.Local;
+using Torvorix.Configuration.Devices;
+using Unity;
+
+namespace Torvorix.Tests
+{
+    /// <summary>
+    /// One LocalWire with the server endpoint on a child container, as the Bootstrapper joins
+    /// them, settings in a domain folder of its own and an emptied test database.
+    /// </summary>
+    public class TestStation : IDisposable
+    {
+        public static readonly string ConnectionString = Environment.GetEnvironmentVariable("TORVORIX_TEST_DB")
+            ?? "Host=127.0.0.1;Port=5432;Database=torvorix_tests;Username=torvorix;Password=torvorix";
+
+        private readonly BlockingCollection<ResponseMessage> _responses = new BlockingCollection<ResponseMessage>();
+        private readonly MessageLocalReceiver _client = new MessageLocalReceiver("test-client");
+        private LocalServerEndpoint _server;
+
+        public TestStation()
+        {
+            Domain = "TorvorixTest" + Guid.NewGuid().ToString("N");
+            new DatabaseConfigurationManager(Domain, ServerApp).Save(new DatabaseConfiguration { ConnectionString = ConnectionString });
+            using (var context = CreateContext())
+            {
+                context.Database.EnsureDeleted();
+            }
+
+            Container.RegisterInstance(Wire);
+            _client.MessageReceived += text => _responses.Add((ResponseMessage)MessageSerializer.Deserialize(text));
+            Wire.InitializeReceiver(_client);
+        }
+
+        public const string ServerApp = "Torvorix.Backend";
+
+        public string Domain { get; }
+
+        public LocalWire Wire { get; } = new LocalWire();
+
+        public IUnityContainer Container { get; } = new UnityContainer();
+
+        public IUnityContainer ServerContainer { get; private set; }
+
+        public string ServerFolder => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), Domain, ServerApp);
+
+        public TestStation WithServerDevices(ServerDeviceConfiguration configuration)
+        {
+            new ServerDeviceConfigurationManager(Domain, ServerApp).Save(configuration);
+            return this;
+        }
+
+        public TestStation StartServer()
+        {
+            ServerContainer = Container.CreateChildContainer();
+            _server = new LocalServerEndpoint(ServerContainer, Domain, ServerApp);
+            _server.Configure();
+            _server.Initialize();
+            return this;
+        }
+
+        public TorvorixDbContext CreateContext() => new TorvorixDbContext(ConnectionString);
+
+        /// <summary>
+        /// Sends the message to the server as user "operator" and gives the answer's result.
+        /// </summary>
+        public object Send(MessageBase message)
+        {
+            message.ClientInfo = new ClientInfo { PartnerId = "test-client", Name = "operator" };
+            Wire.SendMessage(QueueNames.Server, MessageSerializer.Serialize(message));
+            ResponseMessage response;
+            if (!_responses.TryTake(out response, TimeSpan.FromSeconds(30)))
+            {
+                throw new TimeoutException("The server did not answer.");
+            }
+
+            if (response.Error != null)
+            {
+                throw new InvalidOperationException(response.Error);
+            }
+
+            return response.Result;
+        }
+
+        public void Dispose()
+        {
+            _server?.Dispose();
+            Wire.DisposeReceiver(_client);
+            var domainFolder = Path.GetDirectoryName(ServerFolder);
+            if (Directory.Exists(domainFolder))
+            {
+                Directory.Delete(domainFolder, true);
+            }
+        }
+    }
+}
