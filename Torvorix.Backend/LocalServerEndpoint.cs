@@ -15,7 +15,14 @@ using Torvorix.Communication.Local;
 using Torvorix.Configuration.CompanyInfo;
 using Torvorix.Configuration.Devices;
 using Torvorix.Devices.Camera.Services;
+using Torvorix.Hmi.Dialogs.Common;
+using Torvorix.Hmi.Dialogs.Common.Configuration;
 using Torvorix.Logging;
+using Torvorix.Mailing;
+using Torvorix.Mailing.Configuration;
+using Torvorix.Mailing.Notifications;
+using Torvorix.Mailing.Notifications.Configuration;
+using Torvorix.Mailing.Notifications.WeighingList;
 using Unity;
 
 namespace Torvorix.Backend
@@ -34,6 +41,7 @@ namespace Torvorix.Backend
         private ILogger _logger;
         private LocalWire _wire;
         private MessageLocalReceiver _receiver;
+        private NotificationScheduler _notificationScheduler;
 
         public LocalServerEndpoint(IUnityContainer container, string domainName, string appName)
         {
@@ -60,6 +68,11 @@ namespace Torvorix.Backend
             var stateMachineRegistry = new MeasurementStateMachineRegistry();
             _container.RegisterInstance(stateMachineRegistry);
             _container.RegisterInstance<IMeasurementStateMachineRegistry>(stateMachineRegistry);
+            var notificationSettings = new NotificationSettingsConfigurationManager(_domainName, _appName);
+            var unitTypeService = new UnitTypeService(new UserPreferencesConfigurationManager(_domainName, _appName));
+            _notificationScheduler = new NotificationScheduler(new WeighingListNotification(new WeighingListService(CreateContext), unitTypeService, notificationSettings),
+                notificationSettings, new MailSender(new SmtpSettingsConfigurationManager(_domainName, _appName)), _logger);
+            _container.RegisterInstance(_notificationScheduler);
 
             var handlerTypes = typeof(CreateDoubleMeasurementCommandHandler).Assembly.GetTypes().Concat(GetType().Assembly.GetTypes())
                 .Where(t => !t.IsAbstract && t.BaseType != null && t.BaseType.IsGenericType && t.BaseType.GetGenericTypeDefinition() == typeof(CommandHandlerBase<>));
@@ -80,10 +93,12 @@ namespace Torvorix.Backend
             _receiver = new MessageLocalReceiver(QueueNames.Server);
             _receiver.MessageReceived += OnMessageReceived;
             _wire.InitializeReceiver(_receiver);
+            _notificationScheduler.Start();
         }
 
         public void Dispose()
         {
+            _notificationScheduler?.Dispose();
             if (_receiver != null)
             {
                 _wire.DisposeReceiver(_receiver);
