@@ -4,6 +4,8 @@ using System.Linq;
 using Microsoft.EntityFrameworkCore;
 using Torvorix.Backend.Configuration;
 using Torvorix.Backend.Core;
+using Torvorix.Backend.DataAccess.Model;
+using Torvorix.Backend.DataAccess.Model.Logging;
 using Torvorix.Backend.Operations.Measurements.Commands;
 using Torvorix.Backend.StateMachine;
 using Torvorix.Communication.Core.Communication;
@@ -15,6 +17,7 @@ using Torvorix.Communication.Local;
 using Torvorix.Configuration.CompanyInfo;
 using Torvorix.Configuration.Devices;
 using Torvorix.Devices.Camera.Services;
+using Torvorix.Frontend.Notifications;
 using Torvorix.Hmi.Dialogs.Common;
 using Torvorix.Hmi.Dialogs.Common.Configuration;
 using Torvorix.Logging;
@@ -29,7 +32,8 @@ namespace Torvorix.Backend
 {
     /// <summary>
     /// The local server: runs each message from its LocalWire queue through the handler for the
-    /// message's type, with a fresh database context, and answers on the sender's queue.
+    /// message's type, with a fresh database context, and answers on the sender's queue; after a
+    /// database operation it tells every partner that the database was updated.
     /// </summary>
     public class LocalServerEndpoint : IDisposable
     {
@@ -80,6 +84,12 @@ namespace Torvorix.Backend
             {
                 _container.RegisterType(handlerType.BaseType, handlerType);
             }
+
+            foreach (var entityType in new[] { typeof(Card), typeof(Measurement), typeof(SystemEventLog), typeof(Vehicle) })
+            {
+                _container.RegisterType(typeof(CommandHandlerBase<>).MakeGenericType(typeof(ListQuery<>).MakeGenericType(entityType)),
+                    typeof(ListQueryHandler<>).MakeGenericType(entityType));
+            }
         }
 
         public void Initialize()
@@ -127,6 +137,13 @@ namespace Torvorix.Backend
             }
 
             _wire.SendMessage(message.ClientInfo.PartnerId, MessageSerializer.Serialize(response));
+            if (message is BackendDbOperationMessage && response.Error == null)
+            {
+                foreach (var partnerId in _partnerRegistry.PartnerIds)
+                {
+                    _wire.SendMessage(partnerId, MessageSerializer.Serialize(new DbUpdatedNotification()));
+                }
+            }
         }
     }
 }

@@ -49,3 +49,13 @@ namespace Torvorix.Communication.Core.Messages
         public string Error { get; set; }
     }
 }
+
+namespace Torvorix.Communication.Core.Messages
+{
+    /// <summary>
+    /// Asks the server for all rows of the entity T.
+    /// </summary>
+    public class ListQuery<T> : MessageBase
+    {
+    }
+}

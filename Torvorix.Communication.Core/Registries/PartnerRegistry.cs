@@ -1,4 +1,5 @@
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using Torvorix.Communication.Core.Messages;
 
 namespace Torvorix.Communication.Core.Registries
@@ -17,6 +18,8 @@ namespace Torvorix.Communication.Core.Registries
     public class PartnerRegistry : IPartnerRegistryReader
     {
         private readonly ConcurrentDictionary<string, ClientInfo> _partners = new ConcurrentDictionary<string, ClientInfo>();
+
+        public ICollection<string> PartnerIds => _partners.Keys;
 
         public void Register(ClientInfo clientInfo)
         {

@@ -6,6 +6,17 @@ namespace Torvorix.Hmi.Dialogs.Common.Configuration
     public class UserPreferencesConfiguration
     {
         public UnitType UnitType { get; set; }
+
+        public YesNo IncludeImagesOnPrintouts { get; set; }
+
+        public YesNoAsk PrintWeighingReceiptAfterMeasurement { get; set; }
+
+        /// <summary>
+        /// The weight in kilograms from which the scale counts as loaded.
+        /// </summary>
+        public decimal WeighingThreshold { get; set; }
+
+        public YesNo DoubleCopy { get; set; }
     }
 
     public class UserPreferencesConfigurationManager : ProgramDataConfigurationManager

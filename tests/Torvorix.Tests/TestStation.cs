@@ -9,6 +9,7 @@ using Torvorix.Communication.Core.Messages;
 using Torvorix.Communication.Core.Messaging;
 using Torvorix.Communication.Local;
 using Torvorix.Configuration.Devices;
+using Torvorix.Frontend;
 using Unity;
 
 namespace Torvorix.Tests
@@ -25,6 +26,7 @@ namespace Torvorix.Tests
         private readonly BlockingCollection<ResponseMessage> _responses = new BlockingCollection<ResponseMessage>();
         private readonly MessageLocalReceiver _client = new MessageLocalReceiver("test-client");
         private LocalServerEndpoint _server;
+        private LocalFrontendEndpoint _frontend;
 
         public TestStation()
         {
@@ -36,7 +38,14 @@ namespace Torvorix.Tests
             }
 
             Container.RegisterInstance(Wire);
-            _client.MessageReceived += text => _responses.Add((ResponseMessage)MessageSerializer.Deserialize(text));
+            _client.MessageReceived += text =>
+            {
+                var response = MessageSerializer.Deserialize(text) as ResponseMessage;
+                if (response != null)
+                {
+                    _responses.Add(response);
+                }
+            };
             Wire.InitializeReceiver(_client);
         }
 
@@ -67,6 +76,17 @@ namespace Torvorix.Tests
             return this;
         }
 
+        /// <summary>
+        /// Starts the front end's endpoint on the main container, as the Bootstrapper does.
+        /// </summary>
+        public TestStation StartFrontend()
+        {
+            _frontend = new LocalFrontendEndpoint(Container, Domain, "Torvorix.Frontend.Basic.Application");
+            _frontend.Configure();
+            _frontend.Initialize();
+            return this;
+        }
+
         public TorvorixDbContext CreateContext() => new TorvorixDbContext(ConnectionString);
 
         /// <summary>
@@ -92,6 +112,7 @@ namespace Torvorix.Tests
 
         public void Dispose()
         {
+            _frontend?.Dispose();
             _server?.Dispose();
             Wire.DisposeReceiver(_client);
             var domainFolder = Path.GetDirectoryName(ServerFolder);

@@ -1,0 +1,6 @@
+namespace Torvorix.Hmi.Dialogs.Common.Enum
+{
+    public enum YesNo { No, Yes }
+
+    public enum YesNoAsk { No, Yes, Ask }
+}

@@ -1,0 +1,4 @@
+namespace Torvorix.Hmi.Dialogs.Common.Services
+{
+    public enum WeighingDeviceStatus { Online, Disconnected }
+}
