@@ -10,7 +10,7 @@ using Torvorix.Hmi.Core.Communication;
 namespace Torvorix.Frontend
 {
     /// <summary>
-    /// Sends messages to the server's queue and completes each with the answer that comes back
+    /// Sends messages to the server's or another queue and completes each with the answer that comes back
     /// on the front end's own queue; other messages there are the server's notifications.
     /// </summary>
     public class FrontendMessageBridge : IFrontendMessageBridge
@@ -28,11 +28,11 @@ namespace Torvorix.Frontend
 
         public event Action<MessageBase> NotificationReceived;
 
-        public async Task<object> SendAsync(MessageBase message)
+        public async Task<object> SendAsync(MessageBase message, string queueName = QueueNames.Server)
         {
             var completion = new TaskCompletionSource<ResponseMessage>(TaskCreationOptions.RunContinuationsAsynchronously);
             _pending[message.Id] = completion;
-            _wire.SendMessage(QueueNames.Server, MessageSerializer.Serialize(_messageBuilder.Build(message)));
+            _wire.SendMessage(queueName, MessageSerializer.Serialize(_messageBuilder.Build(message)));
             var response = await completion.Task;
             if (response.Error != null)
             {

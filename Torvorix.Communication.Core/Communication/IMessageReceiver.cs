@@ -17,5 +17,10 @@ namespace Torvorix.Communication.Core.Communication
         /// The queue the server listens on.
         /// </summary>
         public const string Server = "Torvorix.Server";
+
+        /// <summary>
+        /// The queue the devices endpoint listens on.
+        /// </summary>
+        public const string Devices = "Torvorix.Devices";
     }
 }

@@ -9,6 +9,7 @@ using Torvorix.Communication.Core.Messages;
 using Torvorix.Communication.Core.Messaging;
 using Torvorix.Communication.Local;
 using Torvorix.Configuration.Devices;
+using Torvorix.Devices.Endpoint;
 using Torvorix.Frontend;
 using Unity;
 
@@ -27,6 +28,7 @@ namespace Torvorix.Tests
         private readonly MessageLocalReceiver _client = new MessageLocalReceiver("test-client");
         private LocalServerEndpoint _server;
         private LocalFrontendEndpoint _frontend;
+        private LocalDevicesEndpoint _devices;
 
         public TestStation()
         {
@@ -77,6 +79,19 @@ namespace Torvorix.Tests
         }
 
         /// <summary>
+        /// Starts the devices endpoint on a child container with the given devices, as the
+        /// Bootstrapper does.
+        /// </summary>
+        public TestStation StartDevices(DeviceConfiguration configuration)
+        {
+            new DeviceConfigurationManager(Domain, "Torvorix.Devices").Save(configuration);
+            _devices = new LocalDevicesEndpoint(Container.CreateChildContainer(), Domain, "Torvorix.Devices");
+            _devices.Configure();
+            _devices.Initialize();
+            return this;
+        }
+
+        /// <summary>
         /// Starts the front end's endpoint on the main container, as the Bootstrapper does.
         /// </summary>
         public TestStation StartFrontend()
@@ -113,6 +128,7 @@ namespace Torvorix.Tests
         public void Dispose()
         {
             _frontend?.Dispose();
+            _devices?.Dispose();
             _server?.Dispose();
             Wire.DisposeReceiver(_client);
             var domainFolder = Path.GetDirectoryName(ServerFolder);

@@ -1,5 +1,6 @@
 using System;
 using System.Threading.Tasks;
+using Torvorix.Communication.Core.Communication;
 using Torvorix.Communication.Core.Messages;
 
 namespace Torvorix.Hmi.Core.Communication
@@ -15,9 +16,9 @@ namespace Torvorix.Hmi.Core.Communication
         event Action<MessageBase> NotificationReceived;
 
         /// <summary>
-        /// Sends the message to the server and gives its answer; an error the server reports is
-        /// thrown.
+        /// Sends the message to the queue, the server's unless named, and gives its answer; an
+        /// error reported back is thrown.
         /// </summary>
-        Task<object> SendAsync(MessageBase message);
+        Task<object> SendAsync(MessageBase message, string queueName = QueueNames.Server);
     }
 }

@@ -6,6 +6,7 @@ namespace Torvorix.Configuration.Devices.Connection
     /// How a device is reached; each kind of connection derives from it.
     /// </summary>
     [XmlInclude(typeof(HttpConnectionConfiguration))]
+    [XmlInclude(typeof(TcpConnectionConfiguration))]
     public abstract class ConnectionConfiguration
     {
     }
@@ -17,5 +18,12 @@ namespace Torvorix.Configuration.Devices.Connection
         public string Username { get; set; }
 
         public string Password { get; set; }
+    }
+
+    public class TcpConnectionConfiguration : ConnectionConfiguration
+    {
+        public string Host { get; set; }
+
+        public int Port { get; set; }
     }
 }
