@@ -74,7 +74,9 @@ namespace Torvorix.Backend
             _container.RegisterInstance<IMeasurementStateMachineRegistry>(stateMachineRegistry);
             var notificationSettings = new NotificationSettingsConfigurationManager(_domainName, _appName);
             var unitTypeService = new UnitTypeService(new UserPreferencesConfigurationManager(_domainName, _appName));
-            _notificationScheduler = new NotificationScheduler(new WeighingListNotification(new WeighingListService(CreateContext), unitTypeService, notificationSettings),
+            var weighingListService = new WeighingListService(CreateContext);
+            _container.RegisterInstance<IWeighingListService>(weighingListService);
+            _notificationScheduler = new NotificationScheduler(new WeighingListNotification(weighingListService, unitTypeService, notificationSettings),
                 notificationSettings, new MailSender(new SmtpSettingsConfigurationManager(_domainName, _appName)), _logger);
             _container.RegisterInstance(_notificationScheduler);
 

@@ -75,6 +75,7 @@ namespace Torvorix.Frontend
             _container.RegisterInstance<IUserPreferencesService>(new UserPreferencesService(userPreferences));
             _container.RegisterInstance<IUnitTypeService>(new UnitTypeService(userPreferences));
             _container.RegisterType<IWeighingReportService, WeighingReportService>();
+            _container.RegisterType<IAsyncProgressService, AsyncProgressService>();
         }
 
         public void Initialize()

@@ -4,9 +4,11 @@ using System.ComponentModel;
 using System.Globalization;
 using System.Linq;
 using System.Linq.Expressions;
+using System.Windows.Input;
 using Caliburn.Micro;
 using Torvorix.Communication.Core.Messages;
 using Torvorix.Communication.Core.Messaging;
+using Torvorix.Hmi.Core.Commands;
 using Torvorix.Hmi.Core.Communication;
 using Torvorix.Hmi.Core.Extensions;
 using Torvorix.Hmi.Core.Services;
@@ -32,8 +34,23 @@ namespace Torvorix.Hmi.Core
             MessageBuilder = messageBuilder;
             MessageBridge = messageBridge;
             ClientInfo = clientInfo;
+            SubmitCommand = new DelegateCommand(async _ =>
+            {
+                if (string.IsNullOrEmpty(Error))
+                {
+                    await TryCloseAsync(true);
+                }
+            });
+            CancelCommand = new DelegateCommand(async _ => await TryCloseAsync(false));
             DefineValidationRules();
         }
+
+        /// <summary>
+        /// Closes the dialog with true while no rule is broken.
+        /// </summary>
+        public ICommand SubmitCommand { get; }
+
+        public ICommand CancelCommand { get; }
 
         public abstract string DialogNameKey { get; set; }
 

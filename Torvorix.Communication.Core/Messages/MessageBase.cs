@@ -59,3 +59,16 @@ namespace Torvorix.Communication.Core.Messages
     {
     }
 }
+
+namespace Torvorix.Communication.Core.Messages
+{
+    /// <summary>
+    /// Asks the server for the measurements whose first weighing lies between the two UTC dates.
+    /// </summary>
+    public class WeighingListQuery : MessageBase
+    {
+        public DateTime FromUtc { get; set; }
+
+        public DateTime ToUtc { get; set; }
+    }
+}

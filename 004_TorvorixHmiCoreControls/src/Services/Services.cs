@@ -1,3 +1,4 @@
+using System.Threading.Tasks;
 using Torvorix.Hmi.Dialogs.Common.Configuration;
 
 namespace Torvorix.Hmi.Core.Services
@@ -7,12 +8,20 @@ namespace Torvorix.Hmi.Core.Services
     /// </summary>
     public interface IDialogService
     {
+        /// <summary>
+        /// Shows the view model's view as a modal dialog and gives its result.
+        /// </summary>
+        Task<bool?> ShowDialogAsync(object viewModel);
     }
 
     /// <summary>
-    /// Shows progress while a long operation runs.
+    /// Shows progress while a long operation runs; no dialog asks it for any yet.
     /// </summary>
     public interface IAsyncProgressService
+    {
+    }
+
+    public class AsyncProgressService : IAsyncProgressService
     {
     }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.Threading;
 using System.Threading.Tasks;
@@ -6,6 +7,7 @@ using Caliburn.Micro;
 using Torvorix.Backend.DataAccess.Model;
 using Torvorix.Backend.DataAccess.Model.Logging;
 using Torvorix.Backend.Operations.Measurements.Commands;
+using Torvorix.Communication.Core.Messages;
 using Torvorix.Hmi.Core.Communication;
 using Torvorix.Hmi.Dialogs.Cards.ViewModels;
 using Torvorix.Hmi.Dialogs.Measurements.ViewModels;
@@ -55,6 +57,11 @@ namespace Torvorix.Tests.Hmi
                 }
 
                 Assert.Equal(2, measurements.Items.Count);
+
+                var bridge = station.Container.Resolve<IFrontendMessageBridge>();
+                var weighings = (List<Measurement>)await bridge.SendAsync(new WeighingListQuery { FromUtc = DateTime.UtcNow.AddMinutes(-5), ToUtc = DateTime.UtcNow.AddMinutes(5) });
+                Assert.Equal(2, weighings.Count);
+                Assert.Empty((List<Measurement>)await bridge.SendAsync(new WeighingListQuery { FromUtc = DateTime.UtcNow.AddDays(-9), ToUtc = DateTime.UtcNow.AddDays(-8) }));
             }
         }
     }

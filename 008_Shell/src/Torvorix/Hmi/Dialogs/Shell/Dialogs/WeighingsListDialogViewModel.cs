@@ -208,8 +208,11 @@ namespace Torvorix.Hmi.Dialogs.Shell.Dialogs
         /// Ја извршува логиката за снимање во датотека
         /// </summary>
         /// <param name="obj">Дополнителни параметри</param>
-        private void SaveToFile(object obj)
+        private async void SaveToFile(object obj)
         {
+            var dialog = new Microsoft.Win32.SaveFileDialog { Filter = "XML|*.xml", FileName = "Weighings.xml" };
+            if (dialog.ShowDialog() != true) return;
+            await _weighingReportService.SaveWeighingListAsync(Weighings.ToList(), NetSum, FromDate, ToDate, dialog.FileName);
         }
 
         /// <summary>
