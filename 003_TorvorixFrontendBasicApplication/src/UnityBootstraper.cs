@@ -74,7 +74,9 @@ namespace Torvorix.Frontend.Basic.Application
             }
 
             SetupLocalDevices();
-            Application.ShutdownMode = ShutdownMode.OnMainWindowClose;
+            // The splash screen has closed: from now on closing the shell, the last window, ends
+            // the application and so reaches OnExit.
+            Application.ShutdownMode = ShutdownMode.OnLastWindowClose;
             await DisplayRootViewForAsync<TRoot>();
         }
     }
