@@ -141,9 +141,10 @@ namespace Torvorix.Backend
             _wire.SendMessage(message.ClientInfo.PartnerId, MessageSerializer.Serialize(response));
             if (message is BackendDbOperationMessage && response.Error == null)
             {
+                var notification = MessageSerializer.Serialize(new DbUpdatedNotification());
                 foreach (var partnerId in _partnerRegistry.PartnerIds)
                 {
-                    _wire.SendMessage(partnerId, MessageSerializer.Serialize(new DbUpdatedNotification()));
+                    _wire.SendMessage(partnerId, notification);
                 }
             }
         }

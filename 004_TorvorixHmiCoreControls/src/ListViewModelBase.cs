@@ -37,9 +37,9 @@ namespace Torvorix.Hmi.Core
             Items.AddRange(rows);
         }
 
-        protected override async Task OnActivateAsync(CancellationToken cancellationToken)
+        protected override async Task OnActivatedAsync(CancellationToken cancellationToken)
         {
-            await base.OnActivateAsync(cancellationToken);
+            await base.OnActivatedAsync(cancellationToken);
             await LoadAsync();
         }
     }

@@ -61,7 +61,7 @@ namespace Torvorix.Tests
 
         public IUnityContainer ServerContainer { get; private set; }
 
-        public string ServerFolder => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), Domain, ServerApp);
+        public string ServerFolder => new DatabaseConfigurationManager(Domain, ServerApp).ConfigFolder;
 
         public TestStation WithServerDevices(ServerDeviceConfiguration configuration)
         {
