@@ -1,5 +1,6 @@
 using System;
 using System.Threading.Tasks;
+using Torvorix.Backend.Operations.Measurements.Commands;
 using Torvorix.Communication.Core.Communication;
 using Torvorix.Communication.Core.Messages;
 using Torvorix.Devices.IOController.Interfaces;
@@ -29,12 +30,18 @@ namespace Torvorix.Hmi.Dialogs.Dashboard.Services
                 {
                     DeviceStatesUpdated?.Invoke(deviceState);
                 }
+                else if (notification is BarcodeScannedNotification barcode)
+                {
+                    BarcodeScanned?.Invoke(barcode);
+                }
             };
         }
 
         public event Action<WeighingValueUpdatedNotification> WeighingValueUpdated;
 
         public event Action<DeviceStateNotification> DeviceStatesUpdated;
+
+        public event Action<BarcodeScannedNotification> BarcodeScanned;
 
         public async Task<bool> ChangeAutoMode(int deviceId, bool autoModeEnabled) =>
             (bool)await _messageBridge.SendAsync(new ChangeAutoModeCommand { DeviceId = deviceId, AutoModeEnabled = autoModeEnabled });
@@ -47,6 +54,9 @@ namespace Torvorix.Hmi.Dialogs.Dashboard.Services
 
         public async Task<bool> IsStateMachineRunning(int deviceId) =>
             (bool)await _messageBridge.SendAsync(new IsStateMachineRunningQuery { DeviceId = deviceId });
+
+        public Task CreateDoubleMeasurementWithQrCode(int deviceId, decimal measurement, string qrCode) =>
+            _messageBridge.SendAsync(new CreateDoubleMeasurementWithQrCodeCommand { DeviceId = deviceId, Measurement = measurement, MeasurementDateUtc = DateTime.UtcNow, QrCode = qrCode });
 
         public Task RequestOutputStatesInfoAsync() => _messageBridge.SendAsync(new RequestOutputStatesCommand(), QueueNames.Devices);
     }

@@ -12,6 +12,7 @@ namespace Torvorix.Hmi.Dialogs.Dashboard.Services
         /// </summary>
         event Action<WeighingValueUpdatedNotification> WeighingValueUpdated;
         event Action<DeviceStateNotification> DeviceStatesUpdated;
+        event Action<BarcodeScannedNotification> BarcodeScanned;
 
         /// <summary>
         /// Each command reports success as a bool rather than throwing for a refused request.
@@ -21,5 +22,10 @@ namespace Torvorix.Hmi.Dialogs.Dashboard.Services
         Task<bool> TurnGreenOrRedLight(int deviceId, bool greenLightOn);
         Task<bool> IsStateMachineRunning(int deviceId);
         Task RequestOutputStatesInfoAsync();
+
+        /// <summary>
+        /// Starts a two-step measurement at the scale with its weight in kilograms.
+        /// </summary>
+        Task CreateDoubleMeasurementWithQrCode(int deviceId, decimal measurement, string qrCode);
     }
 }

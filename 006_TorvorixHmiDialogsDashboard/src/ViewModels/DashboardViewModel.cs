@@ -83,6 +83,17 @@ namespace Torvorix.Hmi.Dialogs.Dashboard.ViewModels
                     station.TrafficState = notification.TrafficState;
                 }
             });
+            // The scanner stands at one scale: each code it reads is measured with that scale's
+            // current weight.
+            _dashboardService.BarcodeScanned += notification => Execute.OnUIThread(async () =>
+            {
+                var scaleId = _deviceConfiguration.BarcodeScanner.WeightMeterId;
+                var weight = Station(scaleId)?.DeviceInfo.MeasuredValue?.Value;
+                if (weight != null)
+                {
+                    await _dashboardService.CreateDoubleMeasurementWithQrCode(scaleId, weight.Value, notification.Code);
+                }
+            });
             _cameraTimer.Tick += async (sender, e) => await RefreshCameraPreviewsAsync();
         }
 

@@ -31,6 +31,11 @@ namespace Torvorix.Configuration.Devices
         /// None when no scanner is attached.
         /// </summary>
         public ConnectionConfiguration ConnectionConfiguration { get; set; }
+
+        /// <summary>
+        /// The scale the scanner stands at; its codes are measured there.
+        /// </summary>
+        public int WeightMeterId { get; set; }
     }
 
     public class DeviceConfigurationManager : ProgramDataConfigurationManager

@@ -5,6 +5,7 @@ using System.Threading.Tasks;
 using Caliburn.Micro;
 using Torvorix.Backend.DataAccess.Model;
 using Torvorix.Communication.Core.Messages;
+using Torvorix.Frontend.Notifications;
 using Torvorix.Hmi.Core.Services;
 using Torvorix.Hmi.Dialogs.Cards.ViewModels;
 using Torvorix.Hmi.Dialogs.Common;
@@ -12,6 +13,7 @@ using Torvorix.Hmi.Dialogs.Common.Models;
 using Torvorix.Hmi.Dialogs.Dashboard.ViewModels;
 using Torvorix.Hmi.Dialogs.Measurements.ViewModels;
 using Torvorix.Hmi.Dialogs.Shell.Dialogs;
+using Torvorix.Hmi.Dialogs.Shell.Services;
 using Torvorix.Hmi.Dialogs.SystemEventLogs.ViewModels;
 using Torvorix.Hmi.Dialogs.Vehicles.ViewModels;
 using Torvorix.Localization;
@@ -27,17 +29,19 @@ namespace Torvorix.Hmi.Dialogs.Shell.ViewModels
         private readonly IDialogService _dialogService;
         private readonly IUserPreferencesService _userPreferencesService;
         private readonly IUnitTypeService _unitTypeService;
+        private readonly IDbNotificationService _dbNotificationService;
         private readonly Func<UserPreferencesDialogViewModel> _userPreferencesDialogFactory;
         private readonly Func<WeighingsListDialogViewModel> _weighingsListDialogFactory;
 
         public ShellViewModel(DashboardViewModel dashboard, MeasurementsViewModel measurements, CardsViewModel cards,
             VehiclesViewModel vehicles, SystemEventLogsViewModel systemEventLogs, IDialogService dialogService,
-            IUserPreferencesService userPreferencesService, IUnitTypeService unitTypeService,
+            IUserPreferencesService userPreferencesService, IUnitTypeService unitTypeService, IDbNotificationService dbNotificationService,
             Func<UserPreferencesDialogViewModel> userPreferencesDialogFactory, Func<WeighingsListDialogViewModel> weighingsListDialogFactory)
         {
             _dialogService = dialogService;
             _userPreferencesService = userPreferencesService;
             _unitTypeService = unitTypeService;
+            _dbNotificationService = dbNotificationService;
             _userPreferencesDialogFactory = userPreferencesDialogFactory;
             _weighingsListDialogFactory = weighingsListDialogFactory;
             measurements.DisplayName = "Measurements";
@@ -58,9 +62,10 @@ namespace Torvorix.Hmi.Dialogs.Shell.ViewModels
         }
 
         /// <summary>
-        /// Opens the weighings of the last seven days with their net sum.
+        /// Opens the weighings of the last seven days with their net sum; each database update
+        /// reloads them while the dialog is open.
         /// </summary>
-        public Task OpenWeighingsList()
+        public async Task OpenWeighingsList()
         {
             var dialog = _weighingsListDialogFactory();
             var fromUtc = DateTime.UtcNow.AddDays(-7).Date;
@@ -84,7 +89,16 @@ namespace Torvorix.Hmi.Dialogs.Shell.ViewModels
                 }));
                 dialog.NetSum = new UnitOfMeasurement(measurements.Sum(m => m.NetWeight), _unitTypeService);
             };
-            return _dialogService.ShowDialogAsync(dialog);
+            Action<DbUpdatedNotification> reload = notification => Execute.OnUIThread(() => dialog.BackendOperationAction(dialog.MessageBridge));
+            _dbNotificationService.DbUpdated += reload;
+            try
+            {
+                await _dialogService.ShowDialogAsync(dialog);
+            }
+            finally
+            {
+                _dbNotificationService.DbUpdated -= reload;
+            }
         }
     }
 }

@@ -1,6 +1,4 @@
-using Torvorix.Hmi.Dialogs.Common.Services;
-
-namespace Torvorix.Hmi.Dialogs.Common
+namespace Torvorix.Hmi.Dialogs.Common.Services
 {
     /// <summary>
     /// A scale's connection state and the weight it measures now.
