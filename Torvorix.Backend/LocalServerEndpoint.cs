@@ -73,7 +73,8 @@ namespace Torvorix.Backend
             _container.RegisterInstance(stateMachineRegistry);
             _container.RegisterInstance<IMeasurementStateMachineRegistry>(stateMachineRegistry);
             var notificationSettings = new NotificationSettingsConfigurationManager(_domainName, _appName);
-            var unitTypeService = new UnitTypeService(new UserPreferencesConfigurationManager(_domainName, _appName));
+            // The unit is the one the front end's preferences dialog saves in the front end's folder.
+            var unitTypeService = new UnitTypeService(new UserPreferencesConfigurationManager(_domainName, "Torvorix.Frontend.Basic.Application"));
             var weighingListService = new WeighingListService(CreateContext);
             _container.RegisterInstance<IWeighingListService>(weighingListService);
             _notificationScheduler = new NotificationScheduler(new WeighingListNotification(weighingListService, unitTypeService, notificationSettings),

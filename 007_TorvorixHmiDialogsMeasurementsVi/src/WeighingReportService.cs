@@ -24,7 +24,8 @@ namespace Torvorix.Hmi.Dialogs.Measurements.Services
     public class WeighingReportService : IWeighingReportService
     {
         private static readonly string[] Headers = { "Number", "Date I", "Date II", "Weight I", "Weight II", "Net", "Contractor", "Cargo" };
-        private static readonly float[] Widths = { 60, 120, 120, 80, 80, 80, 150, 150 };
+        // Within the 527 that A4 with 1-inch margins leaves a table, so headers and dates print whole.
+        private static readonly float[] Widths = { 52, 79, 79, 76, 80, 51, 69, 41 };
         private readonly IUnitTypeService _unitTypeService;
 
         public WeighingReportService(IUnitTypeService unitTypeService)

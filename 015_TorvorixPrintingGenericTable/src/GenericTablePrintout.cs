@@ -74,11 +74,11 @@ namespace Torvorix.Printing.GenericTable
                 .Submit()
                 );
 
-            // Rows get the height left after the footer label and fixed margins, counted in
-            // 20-unit rows.
-            int availabeHeight = Convert.ToInt32(printingArea.Bottom - bottomLabel.GetLabelHeight(Graphics) - 50 - 150 - 20);
+            // Rows get the height between the header row, which starts 150 below the top, and the
+            // footer line 3 above the footer label, counted in whole 20-unit rows.
+            int availabeHeight = (int)(printingArea.Height - bottomLabel.GetLabelHeight(Graphics) - 3 - 150 - 20);
 
-            int multiplier = (int)Math.Round((double)availabeHeight / 20);
+            int multiplier = availabeHeight / 20;
 
             // Rounding can go down, for example 45 rows at 20 per page gives 2.25, which rounds to
             // 2 pages; the check below adds the third page for the leftover 5 rows.

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Xml.Serialization;
@@ -42,8 +43,14 @@ namespace Torvorix.Tests.Hmi
                 var table = service.CreateTable(weighings, new UnitOfMeasurement(10000, unitTypeService), from, to);
                 using (var page = new Bitmap(827, 1169))
                 using (var graphics = Graphics.FromImage(page))
+                using (var headerFont = new Font("Arial", 9, FontStyle.Bold))
+                using (var cellFont = new Font("Arial", 7))
                 {
                     Assert.False(new GenericTablePrintout(table).PrintPage(graphics, new RectangleF(100, 100, 627, 900), 1));
+                    // Unscaled on A4 with 1-inch margins, every header and a date fit their column.
+                    Assert.True(table.Columns.Sum(c => c.ActualWidth) <= 527);
+                    Assert.All(table.Columns, c => Assert.True(graphics.MeasureString(c.Header, headerFont).Width <= c.ActualWidth, c.Header));
+                    Assert.True(graphics.MeasureString("28.12.2026 23:58", cellFont).Width <= table.Columns[1].ActualWidth);
                 }
 
                 await service.SaveWeighingListAsync(weighings, new UnitOfMeasurement(10000, unitTypeService), from, to, file);

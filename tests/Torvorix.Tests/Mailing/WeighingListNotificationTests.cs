@@ -1,13 +1,17 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
+using System.Threading;
 using System.Threading.Tasks;
 using Torvorix.Backend.DataAccess.Model;
 using Torvorix.Hmi.Dialogs.Common;
+using Torvorix.Hmi.Core.Services;
 using Torvorix.Hmi.Dialogs.Common.Configuration;
+using Torvorix.Hmi.Dialogs.Common.Enum;
 using Torvorix.Mailing;
 using Torvorix.Mailing.Configuration;
 using Torvorix.Mailing.Notifications;
@@ -74,9 +78,12 @@ namespace Torvorix.Tests.Mailing
         [Fact]
         public void ServerSendsWeeklyListOrNoWeighingsNoteToRecipients()
         {
+            Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
             using (var smtp = new SmtpServerStub())
             using (var station = new TestStation())
             {
+                // Tonnes chosen in the preferences dialog, which saves them in the front end's folder.
+                station.StartFrontend().Container.Resolve<IUserPreferencesService>().Save(new UserPreferencesConfiguration { UnitType = UnitType.Tonne });
                 new NotificationSettingsConfigurationManager(station.Domain, TestStation.ServerApp)
                     .Save(new NotificationSettings { Type = NotificationType.WeeklyNotification, Recipients = { "boss@example.com" } });
                 new SmtpSettingsConfigurationManager(station.Domain, TestStation.ServerApp)
@@ -102,10 +109,10 @@ namespace Torvorix.Tests.Mailing
                 Assert.StartsWith("Lista ważeń z okresu: ", Subject(empty));
                 Assert.Contains("<h5>Brak ważeń wykonanych w tym okresie</h5>", Body(empty));
                 var html = Body(list);
-                Assert.Contains("<th>Pomiar I [kg]</th>", html);
+                Assert.Contains("<th>Pomiar I [t]</th>", html);
                 Assert.Contains("<td>7</td><td>Double</td><td></td>", html);
-                Assert.Contains("<td>15000</td><td></td><td>0</td><td>Acme</td><td>Sand</td>", html);
-                Assert.Contains("<td>9000</td><td>4000</td><td>5000</td><td></td><td></td>", html);
+                Assert.Contains("<td>15.000</td><td></td><td>0.000</td><td>Acme</td><td>Sand</td>", html);
+                Assert.Contains("<td>9.000</td><td>4.000</td><td>5.000</td><td></td><td></td>", html);
                 Assert.DoesNotContain("<td>9</td>", html);
                 Assert.Contains("To: boss@example.com", list);
                 Assert.Empty(smtp.Messages);

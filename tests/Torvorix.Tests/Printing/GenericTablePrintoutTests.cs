@@ -12,8 +12,8 @@ namespace Torvorix.Tests.Printing
 {
     public class GenericTablePrintoutTests
     {
-        // A4 at 100 units per inch with one-inch margins: 38 rows fit on a page.
-        private static readonly RectangleF PrintingArea = new RectangleF(100, 100, 627, 900);
+        // A4 at 100 units per inch with one-inch margins, as e.MarginBounds gives it.
+        private static readonly RectangleF PrintingArea = new RectangleF(100, 100, 627, 969);
 
         public GenericTablePrintoutTests()
         {
@@ -60,6 +60,15 @@ namespace Torvorix.Tests.Printing
             return pages;
         }
 
+        private static float FooterHeight()
+        {
+            using (var bitmap = new Bitmap(10, 10))
+            using (var graphics = Graphics.FromImage(bitmap))
+            {
+                return new PrintLabelBuilder().WithText("x").AsRegular().WithFontFamily("Arial").WithFontSize(7).Submit().GetLabelHeight(graphics);
+            }
+        }
+
         [Fact]
         public void PrintsTablePageByPageWithLocalizedBoolCells()
         {
@@ -68,6 +77,8 @@ namespace Torvorix.Tests.Printing
             var pages = PrintAll(new GenericTablePrintout(table), PrintingArea);
 
             Assert.Equal(2, pages.Count);
+            // The table's right border, at 400, ends above the footer line on every page.
+            Assert.All(pages, page => Assert.True(Enumerable.Range(0, page.Height).Last(y => page.GetPixel(400, y).GetBrightness() < 0.5f) < PrintingArea.Bottom - FooterHeight() - 3));
             Assert.Equal(new[] { "Yes", "No" }, table.Rows.Take(2).Select(r => r.Items[0].Value));
             Assert.All(table.Rows, r => Assert.Equal("True", r.Items[1].Value));
         }
@@ -75,15 +86,9 @@ namespace Torvorix.Tests.Printing
         [Fact]
         public void RowsThatFillPagesExactlyGiveNoExtraPageEvenWhenHeightDividesBy20()
         {
-            float footerHeight;
-            using (var bitmap = new Bitmap(10, 10))
-            using (var graphics = Graphics.FromImage(bitmap))
-            {
-                footerHeight = new PrintLabelBuilder().WithText("x").AsRegular().WithFontFamily("Arial").WithFontSize(7).Submit().GetLabelHeight(graphics);
-            }
-
-            // The height left for rows is then exactly 760, 38 rows of 20.
-            var area = new RectangleF(100, 100, 627, 880 + footerHeight);
+            // Between the header row, 170 below the top, and the footer line, 3 above the footer,
+            // there is then room for 38 rows of 20 and half a unit.
+            var area = new RectangleF(100, 100, 627, 933.5f + FooterHeight());
 
             Assert.Equal(2, PrintAll(new GenericTablePrintout(CreateTable(76, 100, 100, 100)), area).Count);
             Assert.Equal(3, PrintAll(new GenericTablePrintout(CreateTable(77, 100, 100, 100)), area).Count);
