@@ -1,15 +1,15 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
 using Torvorix.Backend.DataAccess.Model;
-using Torvorix.Hmi.Dialogs.Common;
 using Torvorix.Hmi.Core.Services;
+using Torvorix.Hmi.Dialogs.Common;
 using Torvorix.Hmi.Dialogs.Common.Configuration;
 using Torvorix.Hmi.Dialogs.Common.Enum;
 using Torvorix.Mailing;

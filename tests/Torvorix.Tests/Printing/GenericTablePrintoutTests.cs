@@ -78,7 +78,8 @@ namespace Torvorix.Tests.Printing
 
             Assert.Equal(2, pages.Count);
             // The table's right border, at 400, ends above the footer line on every page.
-            Assert.All(pages, page => Assert.True(Enumerable.Range(0, page.Height).Last(y => page.GetPixel(400, y).GetBrightness() < 0.5f) < PrintingArea.Bottom - FooterHeight() - 3));
+            var footerLine = PrintingArea.Bottom - FooterHeight() - 3;
+            Assert.All(pages, page => Assert.True(Enumerable.Range(0, page.Height).Last(y => page.GetPixel(400, y).GetBrightness() < 0.5f) < footerLine));
             Assert.Equal(new[] { "Yes", "No" }, table.Rows.Take(2).Select(r => r.Items[0].Value));
             Assert.All(table.Rows, r => Assert.Equal("True", r.Items[1].Value));
         }
