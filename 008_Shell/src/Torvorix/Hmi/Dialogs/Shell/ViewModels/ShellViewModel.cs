@@ -69,11 +69,11 @@ namespace Torvorix.Hmi.Dialogs.Shell.ViewModels
         {
             var dialog = _weighingsListDialogFactory();
             var fromUtc = DateTime.UtcNow.AddDays(-7).Date;
-            var toUtc = DateTime.UtcNow;
             dialog.FromDate = new LocalizedDate(fromUtc.ToLocalTime());
-            dialog.ToDate = new LocalizedDate(toUtc.ToLocalTime());
             dialog.BackendOperationAction = async messageBridge =>
             {
+                var toUtc = DateTime.UtcNow;
+                dialog.ToDate = new LocalizedDate(toUtc.ToLocalTime());
                 var measurements = (List<Measurement>)await messageBridge.SendAsync(new WeighingListQuery { FromUtc = fromUtc, ToUtc = toUtc });
                 dialog.Weighings.Clear();
                 dialog.Weighings.AddRange(measurements.Select(m => new WeighingModel
