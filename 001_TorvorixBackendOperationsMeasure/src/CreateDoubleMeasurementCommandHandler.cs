@@ -223,8 +223,9 @@ namespace Torvorix.Backend.Operations.Measurements.Commands
                     if (!string.IsNullOrEmpty(path))
                         paths.Add(path);
                 }
-                catch
+                catch (Exception e)
                 {
+                    this._logger.Error($"Could not store the photo of camera {c.Id} for measurement {measurementNumber}: {e}");
                 }
             }
 

@@ -13,36 +13,45 @@ namespace Torvorix.Communication.Local
 
 		public void SendMessage(string queueName, string message)
 		{
-			// Messages sent to a queue with no registered receiver are dropped.
-			var receiver = this._receivers.FirstOrDefault(c => c.Receiver.QueueName == queueName);
-			if (receiver == null) 
-				return;
-			receiver.ProcessMessage(message);
+			lock (this._receivers)
+			{
+				// Messages sent to a queue with no registered receiver are dropped.
+				var receiver = this._receivers.FirstOrDefault(c => c.Receiver.QueueName == queueName);
+				if (receiver == null) 
+					return;
+				receiver.ProcessMessage(message);
+			}
 		}
 
 		public void InitializeReceiver(IMessageReceiver messageReceiver)
 		{
-			// Only one receiver per queue name; a second registration under the same name is
-			// ignored without error.
-			if (this._receivers.Any(c => c.Receiver.QueueName == messageReceiver.QueueName))
-				return;
-			var processor = new ReceiverProcessor()
+			lock (this._receivers)
 			{
-				Receiver = (MessageLocalReceiver) messageReceiver
-			};
-			this._receivers.Add(processor);
-			processor.StartProcessing();
+				// Only one receiver per queue name; a second registration under the same name is
+				// ignored without error.
+				if (this._receivers.Any(c => c.Receiver.QueueName == messageReceiver.QueueName))
+					return;
+				var processor = new ReceiverProcessor()
+				{
+					Receiver = (MessageLocalReceiver) messageReceiver
+				};
+				this._receivers.Add(processor);
+				processor.StartProcessing();
+			}
 		}
 
 		public void DisposeReceiver(IMessageReceiver messageReceiver)
 		{
-			var processor = this._receivers.FirstOrDefault(c => (object) c.Receiver == messageReceiver);
-			if (processor == null)
-				return;
-			// Removed before cancelling, so later sends to this queue are dropped rather than
-			// queued to a stopped processor.
-			this._receivers.Remove(processor);
-			processor.Dispose();
+			lock (this._receivers)
+			{
+				var processor = this._receivers.FirstOrDefault(c => (object) c.Receiver == messageReceiver);
+				if (processor == null)
+					return;
+				// Removed before cancelling, so later sends to this queue are dropped rather than
+				// queued to a stopped processor.
+				this._receivers.Remove(processor);
+				processor.Dispose();
+			}
 		}
 
 		private class ReceiverProcessor
@@ -83,6 +92,12 @@ namespace Torvorix.Communication.Local
 			public void Dispose()
 			{
 				this._tokenSource.Cancel();
+				// Released once the processing loop has ended, so it never reads them disposed.
+				this._processingTask.ContinueWith(t =>
+				{
+					this._messages.Dispose();
+					this._tokenSource.Dispose();
+				});
 			}
 		}
 	}

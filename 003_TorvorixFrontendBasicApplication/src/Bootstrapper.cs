@@ -84,6 +84,7 @@ namespace Torvorix.Frontend.Basic.Application
             CultureInfo.CurrentCulture = ci;
             CultureInfo.CurrentUICulture = ci;
             CultureInfo.DefaultThreadCurrentCulture = ci;
+            CultureInfo.DefaultThreadCurrentUICulture = ci;
             LocalizeDictionary.Instance.SetCurrentThreadCulture = true;
             LocalizeDictionary.Instance.Culture = ci;
         }

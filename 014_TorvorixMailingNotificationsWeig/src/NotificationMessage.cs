@@ -1,11 +1,14 @@
+using System.Threading.Tasks;
+
 namespace Torvorix.Mailing.Notifications
 {
     /// <summary>
-    /// An e-mail notice: Generate builds it, then Subject and GetRawHtmlString give it.
+    /// An e-mail notice: Generate builds it; once its task has finished, Subject and
+    /// GetRawHtmlString give it.
     /// </summary>
     public abstract class NotificationMessage
     {
-        public abstract void Generate();
+        public abstract Task Generate();
 
         public abstract string GetRawHtmlString();
 

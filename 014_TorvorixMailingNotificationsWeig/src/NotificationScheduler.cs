@@ -65,7 +65,7 @@ namespace Torvorix.Mailing.Notifications
                 return;
             }
 
-            _message.Generate();
+            _message.Generate().GetAwaiter().GetResult();
             _sender.Send(settings.Recipients, _message.Subject, _message.GetRawHtmlString());
         }
 

@@ -7,6 +7,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
+using System.Threading.Tasks;
 
 namespace Torvorix.Mailing.Notifications.WeighingList
 {
@@ -34,10 +35,9 @@ namespace Torvorix.Mailing.Notifications.WeighingList
         }
 
         /// <summary>
-        /// async void, so callers cannot await it; reading Subject or GetRawHtmlString before the
-        /// query completes yields the previous or empty values.
+        /// Subject and GetRawHtmlString give the new values once the returned task has finished.
         /// </summary>
-        public override async void Generate()
+        public override async Task Generate()
         {
             var configuration = _configurationManager.Load<NotificationSettings>();
 

@@ -33,6 +33,9 @@ namespace Torvorix.Hmi.Dialogs.Dashboard.Controls
             var old = e.OldValue as IObservableCollection;
             if (old != null)
                 old.CollectionChanged -= control.OnCollectionChanged;
+            // The replaced collection's columns go with it.
+            control.MainGrid.Children.Clear();
+            control.MainGrid.ColumnDefinitions.Clear();
 
             var @new = e.NewValue as IObservableCollection;
             if (@new != null)
@@ -57,10 +60,13 @@ namespace Torvorix.Hmi.Dialogs.Dashboard.Controls
             else
             {
                 // A Reset carries no NewItems, so the whole collection is read again from the
-                // sender, which must be an IList.
+                // sender, which must be an IList, in place of the columns shown so far.
                 var list = sender as IList;
                 if (list == null)
                     return;
+
+                MainGrid.Children.Clear();
+                MainGrid.ColumnDefinitions.Clear();
 
                 GenerateControl(list.Cast<WeighingStationInfo>());
             }

@@ -62,8 +62,8 @@ namespace Torvorix.Hmi.Dialogs.Dashboard.Models
                 return;
             }
 
-            // Skips the call when the value equals the one last sent or given at construction, for
-            // example when binding pushes the initial state back in.
+            // Skips the call when the value equals the one last sent, given at construction or kept
+            // after a refusal, for example when binding pushes the initial state back in.
             if (IsStateMachineActive == _initialStateMachineValue)
             {
                 return;
@@ -71,8 +71,14 @@ namespace Torvorix.Hmi.Dialogs.Dashboard.Models
 
             // Recorded before the await, so setting the same value again while the call is pending
             // does not send it twice.
-            _initialStateMachineValue = IsStateMachineActive;
-            await _dashboardService.ChangeAutoMode(DeviceInfo.Id, IsStateMachineActive);
+            var autoModeEnabled = IsStateMachineActive;
+            _initialStateMachineValue = autoModeEnabled;
+            if (!await _dashboardService.ChangeAutoMode(DeviceInfo.Id, autoModeEnabled))
+            {
+                // Refused: the device keeps its mode, and so does the switch, without sending it.
+                _initialStateMachineValue = !autoModeEnabled;
+                IsStateMachineActive = !autoModeEnabled;
+            }
         }
 
         protected void RaisePropertyChanged(PropertyChangedEventArgs eventArgs)

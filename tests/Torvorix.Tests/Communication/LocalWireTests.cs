@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Concurrent;
+using System.Threading.Tasks;
 using Torvorix.Communication.Core.Messages;
 using Torvorix.Communication.Core.Messaging;
 using Torvorix.Communication.Local;
@@ -48,6 +49,36 @@ namespace Torvorix.Tests.Communication
             wire.SendMessage("server", "after dispose");
             Assert.Null(Next(received, 0.5));
             Assert.Empty(receivedBySecond);
+        }
+
+        [Fact]
+        public void SendsWhileReceiversOfOtherQueuesComeAndGo()
+        {
+            var wire = new LocalWire();
+            var receiver = new MessageLocalReceiver("server");
+            var received = Listen(receiver);
+            wire.InitializeReceiver(receiver);
+
+            var churn = Task.Run(() =>
+            {
+                for (var i = 0; i < 20000; i++)
+                {
+                    var frontend = new MessageLocalReceiver("frontend " + i);
+                    wire.InitializeReceiver(frontend);
+                    wire.DisposeReceiver(frontend);
+                }
+            });
+            var sent = 0;
+            while (!churn.IsCompleted)
+            {
+                wire.SendMessage("server", "message " + sent++);
+            }
+
+            churn.Wait();
+            for (var i = 0; i < sent; i++)
+            {
+                Assert.Equal("message " + i, Next(received));
+            }
         }
 
         [Fact]

@@ -50,7 +50,8 @@ namespace Torvorix.Tests.Mailing
             {
                 From = fromDate;
                 To = toDate;
-                return Task.FromResult(Result);
+                // Answers later, as a query does.
+                return Task.Delay(100).ContinueWith(t => Result);
             }
         }
 
@@ -128,7 +129,7 @@ namespace Torvorix.Tests.Mailing
             var notification = new WeighingListNotification(service, new UnitTypeService(new UserPreferencesConfigurationManager(domain, "Torvorix.Backend")), settings);
             try
             {
-                notification.Generate();
+                notification.Generate().Wait();
                 Assert.Equal(default(DateTime), service.To);
 
                 var expectedStarts = new Dictionary<NotificationType, Func<DateTime, DateTime>>
@@ -140,13 +141,17 @@ namespace Torvorix.Tests.Mailing
                 foreach (var expected in expectedStarts)
                 {
                     settings.Save(new NotificationSettings { Type = expected.Key });
-                    notification.Generate();
+                    notification.Generate().Wait();
                     Assert.Equal(expected.Value(service.To), service.From);
                     Assert.Equal(DateTimeKind.Utc, service.To.Kind);
                 }
 
                 Assert.Equal(string.Empty, notification.Subject);
                 Assert.Equal(string.Empty, notification.GetRawHtmlString());
+                service.Result = new List<Measurement>();
+                notification.Generate().Wait();
+                Assert.StartsWith("Lista ważeń z okresu: ", notification.Subject);
+                Assert.Contains("<h5>Brak ważeń wykonanych w tym okresie</h5>", notification.GetRawHtmlString());
                 Assert.Equal(new[] { true, false, true, false, true, false },
                     new[] { NotificationScheduler.IsDue(NotificationType.DailyNotification, new DateTime(2026, 12, 15)),
                         NotificationScheduler.IsDue(NotificationType.WeeklyNotification, new DateTime(2026, 12, 15)),
