@@ -4,8 +4,7 @@ namespace Torvorix.Backend.Operations.Measurements.Commands
     using Torvorix.Communication.Core.Messages;
 
     /// <summary>
-    /// One command that, judging by its name, either starts or completes a measurement, identified
-    /// by the card code.
+    /// Starts or completes the double measurement of the card with the given code.
     /// </summary>
     public class CreateOrCompleteMeasurementWithCardCommand : BackendDbOperationMessage, IMeasurementCommand, IAssociatedCommand
     {

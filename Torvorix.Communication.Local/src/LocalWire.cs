@@ -44,7 +44,7 @@ namespace Torvorix.Communication.Local
 		{
 			lock (this._receivers)
 			{
-				var processor = this._receivers.FirstOrDefault(c => (object) c.Receiver == messageReceiver);
+				var processor = this._receivers.FirstOrDefault(c => c.Receiver == messageReceiver);
 				if (processor == null)
 					return;
 				// Removed before cancelling, so later sends to this queue are dropped rather than

@@ -75,16 +75,16 @@ namespace Torvorix.Printing.GenericTable
                 );
 
             // Rows get the height between the header row, which starts 150 below the top, and the
-            // footer line 3 above the footer label, counted in whole 20-unit rows.
-            int availabeHeight = (int)(printingArea.Height - bottomLabel.GetLabelHeight(Graphics) - 3 - 150 - 20);
+            // footer line 3 above the footer label, counted in whole rows of PrintTable.RowHeight.
+            int availableHeight = (int)(printingArea.Height - bottomLabel.GetLabelHeight(Graphics) - 3 - 150 - PrintTable.RowHeight);
 
-            int multiplier = availabeHeight / 20;
+            int rowsPerPage = (int)(availableHeight / PrintTable.RowHeight);
 
             // Rounding can go down, for example 45 rows at 20 per page gives 2.25, which rounds to
             // 2 pages; the check below adds the third page for the leftover 5 rows.
-            decimal totalPages = (decimal)_table.Rows.Length / multiplier;
+            decimal totalPages = (decimal)_table.Rows.Length / rowsPerPage;
             int pages = (int)Math.Round(totalPages);
-            if (_table.Rows.Length - multiplier * pages > 0) pages++;
+            if (_table.Rows.Length - rowsPerPage * pages > 0) pages++;
 
             pdb.WithLabel(new PrintLabelBuilder()
                 .WithText(string.Format(
@@ -105,16 +105,16 @@ namespace Torvorix.Printing.GenericTable
             float sum = _table.Columns.Sum(c => c.ActualWidth);
             float paWidth = PrintingArea.Width - 100;
 
-            float w = 1;
-            if (sum > paWidth) w = sum / paWidth;
+            float widthScale = 1;
+            if (sum > paWidth) widthScale = sum / paWidth;
                
             PrintTable pt = new PrintTableBuilder()
-                .WithColumns(_table.Columns.Select(c => new PrintTableColumnBuilder().WithText(c.Header).WithWidth(c.ActualWidth / w).Submit()).ToArray())
+                .WithColumns(_table.Columns.Select(c => new PrintTableColumnBuilder().WithText(c.Header).WithWidth(c.ActualWidth / widthScale).Submit()).ToArray())
                 .WithHeaderStyle(new PrintLabelStyleBuilder().AsBold().WithFontColor(Color.Black).WithFontFamily("Arial").WithFontSize(9).Submit())
                 .WithCellStyle(new PrintLabelStyleBuilder().AsRegular().WithFontColor(Color.Black).WithFontFamily("Arial").WithFontSize(7).Submit())
                 .WithBorderThickness(0.25f)
                 .WithVerticalOffset(printingArea.Top + 150)
-                .WithDataSource(_table.Rows.Skip((page - 1) * multiplier).Take(multiplier)
+                .WithDataSource(_table.Rows.Skip((page - 1) * rowsPerPage).Take(rowsPerPage)
                     .Select(c => new PrintTableRow()
                     {
                         Cells = c.Items.Select(GetTableCell).ToArray()

@@ -46,12 +46,12 @@ namespace Torvorix.Hmi.Dialogs.Dashboard.Controls
 
         private static void PropertyChangedCallback(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            var weightControl = d as WeighingControl;
-            if (weightControl == null)
+            var weighingControl = d as WeighingControl;
+            if (weighingControl == null)
                 return;
 
             // Runs only on a change, so the inner button keeps its own state until the first one.
-            weightControl.SoundButton.SoundEnabled = (bool) e.NewValue;
+            weighingControl.SoundButton.SoundEnabled = (bool) e.NewValue;
         }
     }
 }

@@ -30,22 +30,22 @@ namespace Torvorix.Hmi.Dialogs.Dashboard.Controls
 
             // Detach from the replaced collection so its later additions no longer add columns
             // here.
-            var old = e.OldValue as IObservableCollection;
-            if (old != null)
-                old.CollectionChanged -= control.OnCollectionChanged;
+            var oldCollection = e.OldValue as IObservableCollection;
+            if (oldCollection != null)
+                oldCollection.CollectionChanged -= control.OnCollectionChanged;
             // The replaced collection's columns go with it.
             control.MainGrid.Children.Clear();
             control.MainGrid.ColumnDefinitions.Clear();
 
-            var @new = e.NewValue as IObservableCollection;
-            if (@new != null)
+            var newCollection = e.NewValue as IObservableCollection;
+            if (newCollection != null)
             {
-                @new.CollectionChanged += control.OnCollectionChanged;
+                newCollection.CollectionChanged += control.OnCollectionChanged;
 
                 // Items already present are laid out now; later ones arrive through
                 // OnCollectionChanged. Each element must be a WeighingStationInfo or the cast
                 // throws.
-                control.GenerateControl(((IEnumerable)@new).Cast<WeighingStationInfo>());
+                control.GenerateControl(((IEnumerable)newCollection).Cast<WeighingStationInfo>());
             }
         }
 

@@ -115,7 +115,7 @@ namespace Torvorix.Hmi.Dialogs.Dashboard.Controls
         /// Shared by all three previews. A first click only arms the timer, so the large view
         /// changes only if no second click follows within 0.2 s.
         /// </summary>
-        private void OnPreview1Click(object sender, MouseButtonEventArgs e)
+        private void OnPreviewClick(object sender, MouseButtonEventArgs e)
         {
             // The second click of a double click stops the pending timer, so that gesture never
             // also switches the large view.

@@ -26,8 +26,7 @@ namespace Torvorix.Hmi.Dialogs.Dashboard.Models
 
         protected void RaisePropertyChanged(System.ComponentModel.PropertyChangedEventArgs eventArgs)
         {
-            var handler = this.PropertyChanged;
-            handler?.Invoke(this, eventArgs);
+            this.PropertyChanged?.Invoke(this, eventArgs);
         }
 
         private void Set<T>(ref T field, T value, [System.Runtime.CompilerServices.CallerMemberName] string propertyName = null)

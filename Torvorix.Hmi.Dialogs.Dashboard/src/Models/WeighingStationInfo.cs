@@ -15,7 +15,7 @@ namespace Torvorix.Hmi.Dialogs.Dashboard.Models
     public class WeighingStationInfo : INotifyPropertyChanged
     {
         private readonly IDashboardService _dashboardService;
-        private bool _initialStateMachineValue;
+        private bool _lastSentStateMachineValue;
         private WeighingDeviceInfo deviceInfo;
         private CameraPreviewModel camera1Preview;
         private CameraPreviewModel camera2Preview;
@@ -36,7 +36,7 @@ namespace Torvorix.Hmi.Dialogs.Dashboard.Models
             _dashboardService = dashboardService;
             // Taken as the value the service already holds, so setting IsStateMachineActive to it
             // sends nothing.
-            _initialStateMachineValue = stateMachineActive;
+            _lastSentStateMachineValue = stateMachineActive;
         }
 
         public event PropertyChangedEventHandler PropertyChanged;
@@ -64,7 +64,7 @@ namespace Torvorix.Hmi.Dialogs.Dashboard.Models
 
             // Skips the call when the value equals the one last sent, given at construction or kept
             // after a refusal, for example when binding pushes the initial state back in.
-            if (IsStateMachineActive == _initialStateMachineValue)
+            if (IsStateMachineActive == _lastSentStateMachineValue)
             {
                 return;
             }
@@ -72,19 +72,18 @@ namespace Torvorix.Hmi.Dialogs.Dashboard.Models
             // Recorded before the await, so setting the same value again while the call is pending
             // does not send it twice.
             var autoModeEnabled = IsStateMachineActive;
-            _initialStateMachineValue = autoModeEnabled;
+            _lastSentStateMachineValue = autoModeEnabled;
             if (!await _dashboardService.ChangeAutoMode(DeviceInfo.Id, autoModeEnabled))
             {
                 // Refused: the device keeps its mode, and so does the switch, without sending it.
-                _initialStateMachineValue = !autoModeEnabled;
+                _lastSentStateMachineValue = !autoModeEnabled;
                 IsStateMachineActive = !autoModeEnabled;
             }
         }
 
         protected void RaisePropertyChanged(PropertyChangedEventArgs eventArgs)
         {
-            var handler = PropertyChanged;
-            handler?.Invoke(this, eventArgs);
+            PropertyChanged?.Invoke(this, eventArgs);
         }
 
         private void Set<T>(ref T field, T value, [CallerMemberName] string propertyName = null)
