@@ -47,27 +47,27 @@ namespace Torvorix.Frontend.Basic.Application
             log4net.Config.XmlConfigurator.Configure();
 
             {//create srv endpoint
-                var nameSpace = typeof(LocalServerEndpoint).Assembly.GetName().Name;
+                var appName = typeof(LocalServerEndpoint).Assembly.GetName().Name;
                 // Server and devices endpoints each get a child container, while the frontend
                 // endpoint below uses the main container, so only its registrations reach the view
                 // models.
-                _srvEndpoint = new LocalServerEndpoint(Container.CreateChildContainer(), "Torvorix", nameSpace);
+                _srvEndpoint = new LocalServerEndpoint(Container.CreateChildContainer(), "Torvorix", appName);
                 _srvEndpoint.Configure();
                 _srvEndpoint.Initialize();
             }
 
             {//create devices endpoint
-                var nameSpace = typeof(LocalDevicesEndpoint).Assembly.GetName().Name;
-                _devicesEndpoint = new LocalDevicesEndpoint(Container.CreateChildContainer(), "Torvorix", nameSpace);
+                var appName = typeof(LocalDevicesEndpoint).Assembly.GetName().Name;
+                _devicesEndpoint = new LocalDevicesEndpoint(Container.CreateChildContainer(), "Torvorix", appName);
                 _devicesEndpoint.Configure();
                 _devicesEndpoint.Initialize();
             }
 
             {//create frontend endpoint
-                var nameSpace = Assembly.GetExecutingAssembly().GetName().Name;
+                var appName = Assembly.GetExecutingAssembly().GetName().Name;
 
                 // The handler is attached before Configure so the loaded configuration reaches it.
-                _endpoint = new LocalFrontendEndpoint(Container, "Torvorix", nameSpace);
+                _endpoint = new LocalFrontendEndpoint(Container, "Torvorix", appName);
                 _endpoint.ConfigurationLoaded += OnConfigurationLoaded;
                 _endpoint.Configure();
             }
@@ -79,8 +79,8 @@ namespace Torvorix.Frontend.Basic.Application
         /// </summary>
         private void OnConfigurationLoaded(FrontendConfiguration configuration)
         {
-            string statusLanguage = configuration.Language ?? "pl-PL";
-            var ci = new CultureInfo(statusLanguage);
+            string language = configuration.Language ?? "pl-PL";
+            var ci = new CultureInfo(language);
             CultureInfo.CurrentCulture = ci;
             CultureInfo.CurrentUICulture = ci;
             CultureInfo.DefaultThreadCurrentCulture = ci;
